@@ -1,5 +1,5 @@
 using System;
-using Eclipse_Developer.Map.HaloMap;
+using static Eclipse_Developer.Map.HaloMap;
 using Eclipse_Developer.Map.Meta.Editors.Plugins;
 
 namespace Eclipse_Developer.Helpers

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Eclipse_Developer.Map.HaloMap;
+using static Eclipse_Developer.Map.HaloMap;
 using Eclipse_Developer.Map.Meta.Editors.Plugins;
 using Eclipse_Developer.IO;
 
@@ -112,7 +112,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
             Meta.Map.CloseIO();
         }
 
-        public void LoadAttributeStructure(HaloMap.HaloMap map, List<mValue> ValueList, MetaContainer Container, bool GetLocation)
+        public void LoadAttributeStructure(HaloMap map, List<mValue> ValueList, MetaContainer Container, bool GetLocation)
         {
             // Both overloads reopen IO only when it is null, so one stream is shared across the
             // whole recursion.
@@ -272,7 +272,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
         /// This overload differs from the public one only by appending " [chunkindex]" to the names
         /// of the attributes it creates; it calls the public overload for the next level down.
         /// </summary>
-        private void LoadAttributeStructure(HaloMap.HaloMap map, List<mValue> ValueList, MetaContainer Container, bool GetLocation, int chunkindex)
+        private void LoadAttributeStructure(HaloMap map, List<mValue> ValueList, MetaContainer Container, bool GetLocation, int chunkindex)
         {
             if (map.IO == null)
                 map.OpenIO();
@@ -582,7 +582,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
             /// stops early only once both are found, so if a range overlaps, the match kept is the
             /// first one or, without an early stop, the last.
             /// </summary>
-            public void GetLocations(HaloMap.HaloMap map)
+            public void GetLocations(HaloMap map)
             {
                 foreach (IndexItem Item in map.Index_Items)
                 {
@@ -637,7 +637,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
             /// Relinks by exact class and name; the first match wins, and -1 is stored when nothing
             /// matches.
             /// </summary>
-            public void RelinkIdentifier(HaloMap.HaloMap Map)
+            public void RelinkIdentifier(HaloMap Map)
             {
                 foreach (IndexItem Item in Map.Index_Items)
                 {
@@ -693,7 +693,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
             /// Relinks by the first string entry with an equal name; when none matches, the index
             /// falls back to 0.
             /// </summary>
-            public void RelinkStringIndex(HaloMap.HaloMap Map)
+            public void RelinkStringIndex(HaloMap Map)
             {
                 for(int i = 0; i < Map.String_Entries.Count; i++)
                 {
@@ -799,7 +799,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
             /// This closes the map IO after reading, so a later call must reopen it; Size bytes are
             /// read starting at Offset.
             /// </summary>
-            public void LoadContainerData(HaloMap.HaloMap Map)
+            public void LoadContainerData(HaloMap Map)
             {
                 if (Map.IO == null)
                     Map.OpenIO();
@@ -841,7 +841,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
                             // name's length as a byte, which is 4 bytes in all.
                             Writer.Out.Write(Sid.String_Index);
                             ((System.IO.BinaryWriter)Writer.Out).Write((byte)0);
-                            Writer.Out.Write(Sid.String_Name.Length);
+                            Writer.Out.Write((byte)Sid.String_Name.Length);
                             break;
                     }
                 }

@@ -190,6 +190,14 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                         xtw.WriteAttributeString("visible", shorto.Visible.ToString());
                         xtw.WriteEndElement();
                         break;
+                    case BrokenPluginParser.BaseClass.ObjectAttributes.UShort:
+                        BrokenPluginParser.UShort ushorto = (BrokenPluginParser.UShort)bc;
+                        xtw.WriteStartElement("ushort");
+                        xtw.WriteAttributeString("name", ushorto.Name);
+                        xtw.WriteAttributeString("offset", ushorto.Offset.ToString());
+                        xtw.WriteAttributeString("visible", ushorto.Visible.ToString());
+                        xtw.WriteEndElement();
+                        break;
                     case BrokenPluginParser.BaseClass.ObjectAttributes.String32:
                         BrokenPluginParser.String32 string32o = (BrokenPluginParser.String32)bc;
                         xtw.WriteStartElement("string32");
@@ -550,13 +558,13 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                             REFLEXIVES[REFLEXIVECOUNT].Offset = GetOffset(REFLEXIVES[REFLEXIVECOUNT].ParentRef);
                         }
                         // A struct that opens and closes on the same line has no children. It is
-                        // closed at once, and a missing size is derived from the parent's current
-                        // end.
+                        // closed at once, and a missing size is derived from the end of its own
+                        // fields.
                         if (tmpStr.Contains("</struct"))
                         {
                             REFLEXIVES[REFLEXIVECOUNT].open = false;
                             if (REFLEXIVES[REFLEXIVECOUNT].Size == -1)
-                                REFLEXIVES[REFLEXIVECOUNT].Size = GetOffset(REFLEXIVES[REFLEXIVECOUNT].ParentRef);
+                                REFLEXIVES[REFLEXIVECOUNT].Size = GetOffset(REFLEXIVECOUNT);
                         }
                         // With ParentRef -1, the array index throws, and the catch puts the item
                         // in the top-level list. This same pattern repeats for every element type
@@ -572,9 +580,9 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                         REFLEXIVECOUNT++;
                     }
                     // A bare closing tag closes the most recently opened struct that is still
-                    // open. Any struct whose size was missing (-1) gets GetOffset of that struct's
-                    // parent. The closing line is also the point where nested fields stop
-                    // attaching to it.
+                    // open. Any struct whose size was missing (-1) gets GetOffset of that struct
+                    // itself, the end of its own fields. The closing line is also the point where
+                    // nested fields stop attaching to it.
                     if (tmpStr == "/struct")
                     {
                         for (int k = 1; k < REFLEXIVECOUNT + 1; k++)
@@ -583,7 +591,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                             {
                                 REFLEXIVES[REFLEXIVECOUNT - k].open = false;
                                 if (REFLEXIVES[REFLEXIVECOUNT - k].Size == -1)
-                                    REFLEXIVES[REFLEXIVECOUNT - k].Size = GetOffset(REFLEXIVES[REFLEXIVECOUNT - k].ParentRef);
+                                    REFLEXIVES[REFLEXIVECOUNT - k].Size = GetOffset(REFLEXIVECOUNT - k);
                                 break;
                             }
                         }
@@ -1122,8 +1130,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                         }
                         SHORTCOUNT++;
                     }
-                    // This test and the "short" test are separate. UShort items are parsed and
-                    // counted, but GetOffset and WriteSubItems have no case for them.
+                    // This test and the "short" test are separate.
                     if (tmpStr.Length > 6 && tmpStr.Substring(0, 6) == "ushort")
                     {
                         USHORT[USHORTCOUNT] = new UShort();
@@ -1674,6 +1681,11 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                 if (SHORT[SHORTCOUNT - j].ParentRef == parentIndex)
                                     return SHORT[SHORTCOUNT - j].Offset + 2;
                             break;
+                        case BaseClass.ObjectAttributes.UShort:
+                            for (int j = 1; j < USHORTCOUNT + 1; j++)
+                                if (USHORT[USHORTCOUNT - j].ParentRef == parentIndex)
+                                    return USHORT[USHORTCOUNT - j].Offset + 2;
+                            break;
                         case BaseClass.ObjectAttributes.String256:
                             for (int j = 1; j < STRING256COUNT + 1; j++)
                                 if (STRING256[STRING256COUNT - j].ParentRef == parentIndex)
@@ -1717,7 +1729,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                         case BaseClass.ObjectAttributes.Unicode64:
                             for (int j = 1; j < UNICODE64COUNT + 1; j++)
                                 if (UNICODE64[UNICODE64COUNT - j].ParentRef == parentIndex)
-                                    return UNICODE64[UNICODE64COUNT - j].Offset + 4;
+                                    return UNICODE64[UNICODE64COUNT - j].Offset + 64;
                             break;
                         case BaseClass.ObjectAttributes.Unused:
                             // Unused blocks have no fixed width, so their own parsed Size is

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using BrokenPluginFixer;
+using static Eclipse_Developer.Map.Meta.Editors.Plugins.BrokenPluginFixer;
 
 namespace Eclipse_Developer.Map.Meta.Editors.Plugins
 {
