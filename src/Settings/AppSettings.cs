@@ -5,9 +5,8 @@ using System.Xml.Serialization;
 namespace EclipseDeveloper.Settings
 {
     /// <summary>
-    /// The paths of the maps that raw data may point into, read from AppSettings.xml in the
-    /// program's folder, where the build copies it beside the library. A relative path is taken
-    /// from that folder.
+    /// The paths of the maps that raw data may point into, read from AppSettings.xml beside the
+    /// library. A relative path is taken from that folder.
     /// </summary>
     public class AppSettings
     {
@@ -38,7 +37,8 @@ namespace EclipseDeveloper.Settings
 
         public static void LoadSettings()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            // CodeBase is where the library was loaded from, also when it runs from a shadow copy.
+            string folder = Path.GetDirectoryName(new Uri(typeof(AppSettings).Assembly.CodeBase).LocalPath);
             using (FileStream file = File.OpenRead(Path.Combine(folder, "AppSettings.xml")))
                 _settings = (AppSettings)new XmlSerializer(typeof(AppSettings)).Deserialize(file);
             _settings.Mainmenu_Map = Path.Combine(folder, _settings.Mainmenu_Map);
