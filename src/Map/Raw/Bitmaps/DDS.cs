@@ -97,7 +97,7 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
                 byte[] level = new byte[size];
                 Array.Copy(data, position, level, 0, size);
                 if (properties.Swizzle && !H2Bitmap.IsCompressed(properties.Format_Name))
-                    level = H2Bitmap.Swizzle(level, 0, width, height, size / (width * height), swizzle);
+                    level = H2Bitmap.Swizzle(level, width, height, size / (width * height), swizzle);
                 levels.Add(level);
                 position += size;
             }

@@ -23,7 +23,7 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
             {
                 int bytes = BitsPerPixel(format) / 8;
                 if (swizzle)
-                    data = Swizzle(data, 0, width, height, bytes, false);
+                    data = Swizzle(data, width, height, bytes, false);
                 for (int i = 0; i < argb.Length; i++)
                     argb[i] = DecodePixel(data, i * bytes, format);
             }
@@ -79,7 +79,7 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
         /// Moves one level between row order and Xbox swizzled (Morton) order: swizzle true turns
         /// row order into swizzled, false turns swizzled into row order.
         /// </summary>
-        internal static byte[] Swizzle(byte[] data, int offset, int width, int height, int bytesPerPixel, bool swizzle)
+        internal static byte[] Swizzle(byte[] data, int width, int height, int bytesPerPixel, bool swizzle)
         {
             byte[] result = new byte[width * height * bytesPerPixel];
             for (int y = 0; y < height; y++)
@@ -88,9 +88,9 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
                     int linear = ((y * width) + x) * bytesPerPixel;
                     int morton = MortonIndex(x, y, width, height) * bytesPerPixel;
                     if (swizzle)
-                        Array.Copy(data, offset + linear, result, morton, bytesPerPixel);
+                        Array.Copy(data, linear, result, morton, bytesPerPixel);
                     else
-                        Array.Copy(data, offset + morton, result, linear, bytesPerPixel);
+                        Array.Copy(data, morton, result, linear, bytesPerPixel);
                 }
             return result;
         }
