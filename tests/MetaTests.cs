@@ -66,7 +66,6 @@ namespace Eclipse_Developer.Tests
             Assert.Equal(4, name.String_Index);
 
             parser.Meta_Header.LoadContainerData(map);
-            map.CloseIO();
             parser.Meta_Header.RewriteContainerData();
 
             byte[] data = parser.Meta_Header.Container_Data;
@@ -75,6 +74,16 @@ namespace Eclipse_Developer.Tests
             // Index, a zero byte and the length byte; the guard after it stays.
             Assert.Equal(new byte[] { 4, 0, 0, 9 }, data.Skip(24).Take(4));
             Assert.Equal(SampleMap.Guard, System.BitConverter.ToInt32(data, 28));
+
+            // A reflexive chunk loads after the header: Seats [0] holds "gunner" (3) and the warthog.
+            MetaParser.ReflexiveChunk seat = parser.Reflexives[0].Chunks[0];
+            seat.LoadContainerData(map);
+            MetaParser.StringID label = (MetaParser.StringID)seat.Meta_Attributes.First(a => a is MetaParser.StringID);
+            label.String_Name = "driver";
+            label.RelinkStringIndex(map);
+            seat.RewriteContainerData();
+            Assert.Equal(new byte[] { 2, 0, 0, 6 }, seat.Container_Data.Take(4));
+            Assert.Equal(SampleMap.Ident(2), System.BitConverter.ToInt32(seat.Container_Data, 4));
         }
     }
 }

@@ -805,7 +805,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
                     Map.OpenIO();
                 Map.IO.In.BaseStream.Position = this.Offset;
                 Container_Data = Map.IO.In.ReadBytes(this.Size);
-                Map.IO.Close();
+                Map.CloseIO();
             }
 
             /// <summary>

@@ -160,8 +160,9 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
                     BitmapRawChunk _chunk = (BitmapRawChunk)meta.Raw_Container.Chunks[I];
                     if (_chunk.Chunk_Number == chunkNumber && _chunk.LOD_Number == lodnumber)
                     {
-                        int _height = this.Height;
-                        int _width = this.Width;
+                        // Each level of detail is half the size of the one before it, at least 1.
+                        int _height = Math.Max(1, this.Height >> lodnumber);
+                        int _width = Math.Max(1, this.Width >> lodnumber);
 
                         byte[] rawData = _chunk.ReadRawData();
                         // The chunk's recorded size must fit inside the bytes actually read.
