@@ -40,6 +40,19 @@ namespace Eclipse_Developer.Tests
                 parser.Idents.Select(i => i.Name + " " + i.Tag_Class + " " + i.Tag_Name));
             Assert.Equal(new[] { "Name driver", "Seat Label [0] gunner", "Seat Label [1] passenger" },
                 parser.StringIDs.Select(s => s.Name + " " + s.String_Name));
+
+            // Seats points into no tag; its one chunk holds Doors, which points back at the old
+            // Seats chunk 0. Each reflexive and string ID is listed once.
+            int vehi = SampleMap.MetaOffset(2);
+            HaloMap nested = new HaloMap(SampleMap.Copy(w => { SampleMap.Put(w, vehi + 8, 1, 0xC00 + SampleMap.Secondary); SampleMap.Put(w, 0xC00, 1, vehi + 32 + SampleMap.Secondary); }));
+            parser = new MetaParser(nested.Index_Items[2]);
+            parser.LoadMetaStructure(PluginTests.Parse(
+                "<plugin class=\"vehi\" author=\"t\" version=\"1\" headersize=\"32\">\n" +
+                "  <struct name=\"Seats\" offset=\"8\" visible=\"true\" size=\"8\">\n" +
+                "    <struct name=\"Doors\" offset=\"0\" visible=\"true\" size=\"8\">\n" +
+                "      <stringid name=\"Door Label\" offset=\"0\" visible=\"true\"/>\n    </struct>\n  </struct>\n</plugin>\n", PluginParser.PluginType.ENT));
+            Assert.Equal(new[] { "Seats 1", "Doors [0] 1" }, parser.Reflexives.Select(r => r.Name + " " + r.Chunk_Count));
+            Assert.Equal(new[] { "Door Label gunner" }, parser.StringIDs.Select(s => s.Name + " " + s.String_Name));
         }
 
         [Fact]

@@ -95,6 +95,7 @@ namespace Eclipse_Developer.Tests
                 "  <struct name=\"Seats\" visible=\"true\">\n" +
                 "    <stringid name=\"Seat Label\" visible=\"true\"/>\n" +
                 "    <id name=\"Weapon\" visible=\"true\"/>\n" +
+                "    <short name=\"Seat Flags\" visible=\"true\"/>\n" +
                 "  </struct>\n" +
                 "  <float name=\"Speed\" visible=\"true\"/>\n" +
                 "</plugin>\n");
@@ -105,9 +106,15 @@ namespace Eclipse_Developer.Tests
 
             Assert.Equal(new[] {
                 "StringID Name 0 True", "Ident Model 4 True", "Unicode64 Label 8 True", "UInt16 Flags 72 True", "Int32 Count 74 True",
-                "Reflexive Seats 78 True size 8", "  StringID Seat Label 0 True", "  Ident Weapon 4 True", "Float Speed 86 True" },
-                Describe(fixedPlugin.ValueList));
+                "Reflexive Seats 78 True size 10", "  StringID Seat Label 0 True", "  Ident Weapon 4 True", "  Int16 Seat Flags 8 True",
+                "Float Speed 86 True" }, Describe(fixedPlugin.ValueList));
             Assert.Equal(90, fixedPlugin.HeaderSize);
+
+            // A plugin line with no numeric version is still fixed, as version 0.
+            path = WritePlugin("<plugin class=\"vehi\" author=\"me\">\n  <int name=\"Count\" visible=\"true\"/>\n</plugin>\n");
+            BrokenPluginFixer.FixPlugin(path);
+            fixedPlugin.ParsePlugin(path, PluginParser.PluginType.ENT);
+            Assert.Equal(new object[] { 0f, 4 }, new object[] { fixedPlugin.Version, fixedPlugin.HeaderSize });
         }
     }
 }

@@ -60,6 +60,16 @@ namespace Eclipse_Developer.Tests
             control.SaveValue(map.IO, vehicle);
             map.CloseIO();
             Assert.Equal(new byte[] { 4, 0, 0, 9 }, File.ReadAllBytes(path).Skip(vehicle + 24).Take(4));
+
+            // A placeholder (<<null>> for 0, <<error>> for 5) stands for no string: length 0.
+            foreach (short index in new short[] { 0, 5 })
+            {
+                control.LoadValue(index);
+                map.OpenIO();
+                control.SaveValue(map.IO, vehicle);
+                map.CloseIO();
+                Assert.Equal(new byte[] { (byte)index, 0, 0, 0 }, File.ReadAllBytes(path).Skip(vehicle + 24).Take(4));
+            }
         }
     }
 }

@@ -162,15 +162,24 @@ namespace Eclipse_Developer.Map
         {
             // The order matters. Each part reads what earlier parts stored: the index header needs
             // the map header, tag names need Tag_Count, tags need names and the secondary magic,
-            // and the special items rewrite entries in Index_Items.
-            Map_Header = new MapHeader(this);
-            Index_Header = new IndexHeader(this);
-            File_Name_Table = new FileNameEntries(this);
-            Index_Classes = new IndexClasses(this);
-            Index_Items = new IndexItems(this);
-            Special_Index_Items = new SpecialIndexItems(this);
-            String_Entries = new StringEntries(this);
-            Tag_Hierarchy = new TagHierarchy(this);
+            // and the special items rewrite entries in Index_Items. A part that throws leaves its
+            // stream open, so it is closed here before the exception goes on.
+            try
+            {
+                Map_Header = new MapHeader(this);
+                Index_Header = new IndexHeader(this);
+                File_Name_Table = new FileNameEntries(this);
+                Index_Classes = new IndexClasses(this);
+                Index_Items = new IndexItems(this);
+                Special_Index_Items = new SpecialIndexItems(this);
+                String_Entries = new StringEntries(this);
+                Tag_Hierarchy = new TagHierarchy(this);
+            }
+            catch
+            {
+                CloseIO();
+                throw;
+            }
         }
         public TreeNode[] BuildTagsIntoTreeNodes()
         {

@@ -144,13 +144,19 @@ namespace Eclipse_Developer.Map.Raw
 
             // open io
             Raw_Container.Map.OpenIO(Raw_Location);
-            // seek to offset
-            Raw_Container.Map.IO.In.BaseStream.Position = Offset;
-            // read data
-            byte[] olddata = Raw_Container.Map.IO.In.ReadBytes(Size);
-
-            // close io
-            Raw_Container.Map.CloseIO();
+            byte[] olddata;
+            try
+            {
+                // seek to offset
+                Raw_Container.Map.IO.In.BaseStream.Position = Offset;
+                // read data
+                olddata = Raw_Container.Map.IO.In.ReadBytes(Size);
+            }
+            finally
+            {
+                // close io, also when the seek or read throws
+                Raw_Container.Map.CloseIO();
+            }
             // return data
             return olddata;
         }

@@ -156,11 +156,12 @@ namespace Eclipse_Developer.Map.Meta.Parser
 
                         // GetLocations must run before Offset_In_Meta is computed, because it sets
                         // Inside_Tag; if no index item contains Offset, Inside_Tag stays null and
-                        // the subtraction throws.
+                        // Offset_In_Meta is left at zero, as for idents and string ids.
                         if (GetLocation)
                         {
                             Meta_Reflexive.GetLocations(map);
-                            Meta_Reflexive.Offset_In_Meta = Meta_Reflexive.Offset - Meta_Reflexive.Inside_Tag.Offset;
+                            if (Meta_Reflexive.Inside_Tag != null)
+                                Meta_Reflexive.Offset_In_Meta = Meta_Reflexive.Offset - Meta_Reflexive.Inside_Tag.Offset;
                         }
 
                         // Entries with a non-positive or out-of-file pointer, an empty block, or
@@ -307,7 +308,8 @@ namespace Eclipse_Developer.Map.Meta.Parser
                         if (GetLocation)
                         {
                             Meta_Reflexive.GetLocations(map);
-                            Meta_Reflexive.Offset_In_Meta = Meta_Reflexive.Offset - Meta_Reflexive.Inside_Tag.Offset;
+                            if (Meta_Reflexive.Inside_Tag != null)
+                                Meta_Reflexive.Offset_In_Meta = Meta_Reflexive.Offset - Meta_Reflexive.Inside_Tag.Offset;
                         }
 
                         if (Meta_Reflexive.Pointer > 0 && Meta_Reflexive.Pointer < map.IO.In.BaseStream.Length && Chunk_Count > 0 && Chunk_Count < 100000)
@@ -423,8 +425,10 @@ namespace Eclipse_Developer.Map.Meta.Parser
                 }
             }
             // This indexing relies on the foreach above being the only thing that has added to
-            // Reflexives since this call started.
-            for (int i = Reflexives.Count - ReflexiveCount; i < Reflexives.Count; i++)
+            // Reflexives since this call started; the end is taken before the loop, since the
+            // recursion appends the children's reflexives after this level's.
+            int End = Reflexives.Count;
+            for (int i = End - ReflexiveCount; i < End; i++)
             {
                 for (int j = 0; j < Reflexives[i].Chunk_Count; j++)
                 {

@@ -84,9 +84,10 @@ namespace Eclipse_Developer.Map.Meta.Editors.Controls
             IO.Out.BaseStream.Position = parentOffset + StringID_Data.Offset;
             IO.Out.Write(this.String_Index);
             IO.Out.Write((byte)0);
-            // Fixed layout: a 16-bit index, a zero byte, then the shown text's length as one byte.
-            // Lengths over 255 keep only the low 8 bits.
-            IO.Out.Write((byte)this.txtValue.Text.Length);
+            // Fixed layout: a 16-bit index, a zero byte, then the string's length as one byte.
+            // Lengths over 255 keep only the low 8 bits. A placeholder (-1 and 0 show <<null>>, a
+            // failed lookup <<error>>) stands for no string, so its length is 0.
+            IO.Out.Write((byte)(this.String_Index == -1 | this.String_Index == 0 | this.txtValue.Text == "<<error>>" ? 0 : this.txtValue.Text.Length));
         }
 
         private void btnChange_Click(object sender, EventArgs e)

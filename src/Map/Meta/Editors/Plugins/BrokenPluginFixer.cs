@@ -20,17 +20,17 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
         {
             BrokenPluginParser bpp = new BrokenPluginParser();
             bpp.ParsePluginIntoMemory(pluginPath); // retrieves the entire plugin into memory waiting to be written
-            // Encoding.Default is the system ANSI code page on .NET Framework, so non-ASCII names
-            // are written in that code page.
-            XmlTextWriter xtw = new XmlTextWriter(new FileStream(pluginPath, System.IO.FileMode.Create), Encoding.Default); // overwrite the broken plugin
+            // Written as UTF-8, the encoding XML readers assume without a declaration, so
+            // non-ASCII names read back unchanged.
+            XmlTextWriter xtw = new XmlTextWriter(new FileStream(pluginPath, System.IO.FileMode.Create), Encoding.UTF8); // overwrite the broken plugin
             xtw.Formatting = Formatting.Indented; // make the xml output look nice, spaced, and indented.
             xtw.WriteStartElement("plugin"); // create the root element "plugin"
             // The root attributes come from the parsed plugin line. Version is written from the
-            // parsed float, so a value like "1.0" comes back as "1". The float text follows the
-            // current culture, just as float.Parse does on reading.
+            // parsed float, so a value like "1.0" comes back as "1". The float text uses the
+            // invariant culture, just as float.Parse does on reading and PluginParser on loading.
             xtw.WriteAttributeString("class", bpp.PluginClass);
             xtw.WriteAttributeString("author", "Kestrel9");
-            xtw.WriteAttributeString("version", bpp.Version.ToString());
+            xtw.WriteAttributeString("version", bpp.Version.ToString(System.Globalization.CultureInfo.InvariantCulture));
             // This is either the parsed headersize or, if none was parsed, the end of the last
             // top-level field as derived after parsing.
             xtw.WriteAttributeString("headersize", bpp.HeaderSize.ToString());
@@ -38,7 +38,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
             // the first child of the root.
             xtw.WriteStartElement("revision");
             xtw.WriteAttributeString("author", "Kestrel9");
-            xtw.WriteAttributeString("version", bpp.Version.ToString());
+            xtw.WriteAttributeString("version", bpp.Version.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xtw.WriteString("Rewrote and fixed plugin using Eclipse.");
             xtw.WriteEndElement();
             // Items are written in the order they were attached while parsing, which is file order
@@ -445,16 +445,15 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
             public string FixString(string str) { string s = ""; for (int i = 0; i < str.Length - 1; i++) { if (str.Substring(i, 1) == "<") { s = str.Substring(i, str.Length - i); return s; } } return s; }
 
             /// <summary>
-            /// Runs the parse on a separate thread, and the caller waits by spinning until that
-            /// thread is no longer in the Running state. The parsed fields are read by FixPlugin
-            /// only after this returns.
+            /// Runs the parse on a separate thread, and the caller waits until that thread has
+            /// ended. The parsed fields are read by FixPlugin only after this returns.
             /// </summary>
             public void ParsePluginIntoMemory(string pluginpath)
             {
                 Plugin_Path = pluginpath;
                 Thread t2 = new Thread(ParseENT2);
                 t2.Start();
-                while (t2.ThreadState == ThreadState.Running) { };
+                t2.Join();
             }
 
             /// <summary>
@@ -503,14 +502,14 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                     // one tested prefix.
                     if (tmpStr.Length > 6 && tmpStr.Substring(0, 6) == "plugin")
                     {
-                        // A missing or non-numeric headersize leaves the -1 in place. Version
-                        // below has no catch, so a plugin line with no numeric version throws
-                        // here.
+                        // A missing or non-numeric headersize leaves the -1 in place, and a
+                        // missing or non-numeric version leaves 0.
                         try { HeaderSize = int.Parse(GetValue(tmpStr, "headersize")); }
                         catch { }
                         PluginClass = GetValue(tmpStr, "class");
                         Author = GetValue(tmpStr, "author");
-                        Version = float.Parse(GetValue(tmpStr, "version"));
+                        try { Version = float.Parse(GetValue(tmpStr, "version"), System.Globalization.CultureInfo.InvariantCulture); }
+                        catch { }
                     }
                     // collect the data to be used to make a plugin chart
                     if (tmpStr.Length > 6 && tmpStr.Substring(0, 6) == "struct")
@@ -892,6 +891,11 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                     tmpStr2 = tmpStr2.Substring(1, tmpStr2.Length - 2);
                                     if (tmpStr2.Length > 6 && tmpStr2.Substring(0, 6) == "option")
                                     {
+                                        // Each consumed option line is added to the outer line
+                                        // counter before its value is parsed, so an option that
+                                        // fails to parse still counts. The outer loop then stops
+                                        // after the same total number of lines.
+                                        i++;
                                         BITMASK8CHILDREN[BITMASK8CHILDRENCOUNT] = new Bitmask8Children();
                                         BITMASK8CHILDREN[BITMASK8CHILDRENCOUNT].Name = GetValue(tmpStr2, "name");
                                         // This uses int.Parse, so an option value outside the int
@@ -902,10 +906,6 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                         BITMASK8CHILDREN[BITMASK8CHILDRENCOUNT].ParentBit = BITMASK8COUNT;
                                         BITMASK8[BITMASK8COUNT].Children.Add(BITMASK8CHILDREN[BITMASK8CHILDRENCOUNT]);
                                         BITMASK8CHILDRENCOUNT++;
-                                        // Each consumed option line is added to the outer line
-                                        // counter. The outer loop then stops after the same total
-                                        // number of lines.
-                                        i++;
                                     }
                                     if (tmpStr2 == "/bitmask8")
                                     {
@@ -966,13 +966,13 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                     tmpStr2 = tmpStr2.Substring(1, tmpStr2.Length - 2);
                                     if (tmpStr2.Length > 6 && tmpStr2.Substring(0, 6) == "option")
                                     {
+                                        i++;
                                         BITMASK16CHILDREN[BITMASK16CHILDRENCOUNT] = new Bitmask16Children();
                                         BITMASK16CHILDREN[BITMASK16CHILDRENCOUNT].Name = GetValue(tmpStr2, "name");
                                         BITMASK16CHILDREN[BITMASK16CHILDRENCOUNT].Value = int.Parse(GetValue(tmpStr2, "value"));
                                         BITMASK16CHILDREN[BITMASK16CHILDRENCOUNT].ParentBit = BITMASK16COUNT;
                                         BITMASK16[BITMASK16COUNT].Children.Add(BITMASK16CHILDREN[BITMASK16CHILDRENCOUNT]);
                                         BITMASK16CHILDRENCOUNT++;
-                                        i++;
                                     }
                                     if (tmpStr2 == "/bitmask16")
                                     {
@@ -1031,6 +1031,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                     tmpStr2 = tmpStr2.Substring(1, tmpStr2.Length - 2);
                                     if (tmpStr2.Length > 6 && tmpStr2.Substring(0, 6) == "option")
                                     {
+                                        i++;
                                         BITMASK32CHILDREN[BITMASK32CHILDRENCOUNT] = new Bitmask32Children();
                                         BITMASK32CHILDREN[BITMASK32CHILDRENCOUNT].Name = GetValue(tmpStr2, "name");
                                         // The value is parsed as Int64 and then cast to int.
@@ -1041,7 +1042,6 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                         BITMASK32CHILDREN[BITMASK32CHILDRENCOUNT].ParentBit = BITMASK32COUNT;
                                         BITMASK32[BITMASK32COUNT].Children.Add(BITMASK32CHILDREN[BITMASK32CHILDRENCOUNT]);
                                         BITMASK32CHILDRENCOUNT++;
-                                        i++;
                                     }
                                     if (tmpStr2 == "/bitmask32")
                                     {
@@ -1343,6 +1343,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                     tmpStr2 = tmpStr2.Substring(1, tmpStr2.Length - 2);
                                     if (tmpStr2.Length > 6 && tmpStr2.Substring(0, 6) == "option")
                                     {
+                                        i++;
                                         ENUM8CHILDREN[ENUM8CHILDRENCOUNT] = new Enum8Children();
                                         ENUM8CHILDREN[ENUM8CHILDRENCOUNT].Name = GetValue(tmpStr2, "name");
                                         // Option values for 8-bit and 16-bit enums are parsed as
@@ -1352,7 +1353,6 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                         ENUM8CHILDREN[ENUM8CHILDRENCOUNT].ParentBit = ENUM8COUNT;
                                         ENUM8[ENUM8COUNT].Children.Add(ENUM8CHILDREN[ENUM8CHILDRENCOUNT]);
                                         ENUM8CHILDRENCOUNT++;
-                                        i++;
                                     }
                                     if (tmpStr2 == "/enum8")
                                     {
@@ -1411,13 +1411,13 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                     tmpStr2 = tmpStr2.Substring(1, tmpStr2.Length - 2);
                                     if (tmpStr2.Length > 6 && tmpStr2.Substring(0, 6) == "option")
                                     {
+                                        i++;
                                         ENUM16CHILDREN[ENUM16CHILDRENCOUNT] = new Enum16Children();
                                         ENUM16CHILDREN[ENUM16CHILDRENCOUNT].Name = GetValue(tmpStr2, "name");
                                         ENUM16CHILDREN[ENUM16CHILDRENCOUNT].Value = int.Parse(GetValue(tmpStr2, "value"));
                                         ENUM16CHILDREN[ENUM16CHILDRENCOUNT].ParentBit = ENUM16COUNT;
                                         ENUM16[ENUM16COUNT].Children.Add(ENUM16CHILDREN[ENUM16CHILDRENCOUNT]);
                                         ENUM16CHILDRENCOUNT++;
-                                        i++;
                                     }
                                     if (tmpStr2 == "/enum16")
                                     {
@@ -1476,13 +1476,13 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                                     tmpStr2 = tmpStr2.Substring(1, tmpStr2.Length - 2);
                                     if (tmpStr2.Length > 6 && tmpStr2.Substring(0, 6) == "option")
                                     {
+                                        i++;
                                         ENUM32CHILDREN[ENUM32CHILDRENCOUNT] = new Enum32Children();
                                         ENUM32CHILDREN[ENUM32CHILDRENCOUNT].Name = GetValue(tmpStr2, "name");
                                         ENUM32CHILDREN[ENUM32CHILDRENCOUNT].Value = int.Parse(GetValue(tmpStr2, "value"));
                                         ENUM32CHILDREN[ENUM32CHILDRENCOUNT].ParentBit = ENUM32COUNT;
                                         ENUM32[ENUM32COUNT].Children.Add(ENUM32CHILDREN[ENUM32CHILDRENCOUNT]);
                                         ENUM32CHILDRENCOUNT++;
-                                        i++;
                                     }
                                     if (tmpStr2 == "/enum32")
                                     {
@@ -1604,20 +1604,20 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
 
             /// <summary>
             /// Derives the next free offset inside a parent struct: the end of the last field
-            /// already placed there. It walks the top-level item list from the newest entry
-            /// backwards. For each entry's type, it searches that type's array from newest to
-            /// oldest for an element whose ParentRef equals parentIndex, and returns that element's
-            /// Offset plus a fixed width for the type. Example: if the newest match is an int at
-            /// offset 12, the result is 16. A parentIndex of -1 selects top-level fields.
+            /// already placed there. It walks the parent's own item list (the top-level list for
+            /// a parentIndex of -1) from the newest entry backwards. For each entry's type, it
+            /// searches that type's array from newest to oldest for an element whose ParentRef
+            /// equals parentIndex, and returns that element's Offset plus a fixed width for the
+            /// type. Example: if the newest match is an int at offset 12, the result is 16.
             /// </summary>
             public int GetOffset(int parentIndex)
             {
-                for (int i = 0; i < itemlist.Count; i++)
+                List<BaseClass> list = parentIndex == -1 ? itemlist : REFLEXIVES[parentIndex].itemlist;
+                for (int i = 0; i < list.Count; i++)
                 {
-                    // Only the element types of the top-level list choose which typed array is
-                    // searched. Within that array, the first match by ParentRef wins, even if it
-                    // is not the entry at this list position.
-                    switch (itemlist[itemlist.Count - i - 1].Attributes)
+                    // The newest entry's type chooses the typed array, and the newest element of
+                    // that type in this parent is that entry itself.
+                    switch (list[list.Count - i - 1].Attributes)
                     {
                         case BaseClass.ObjectAttributes.Bitmask8:
                             for (int j = 1; j < BITMASK8COUNT + 1; j++)

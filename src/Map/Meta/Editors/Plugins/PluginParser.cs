@@ -102,10 +102,9 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                 // missing, the indexer returns null and .Value throws NullReferenceException,
                 // which aborts the load with ValueList partly built.
                 Author = root.Attributes["author"].Value;
-                // float.Parse follows the current culture. A version written "1.5" reads as 1.5
-                // where '.' is the decimal separator. Under a culture that uses '.' for grouping,
-                // such as German, it reads as 15.
-                Version = float.Parse(root.Attributes["version"].Value);
+                // float.Parse uses the invariant culture, so a version written "1.5" reads as 1.5
+                // whatever the machine's culture, also where '.' is for grouping, as in German.
+                Version = float.Parse(root.Attributes["version"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 HeaderSize = int.Parse(root.Attributes["headersize"].Value);
                 // Revisions is created only on this path, alongside the header fields above.
                 Revisions = new List<mRevision>();
@@ -116,11 +115,9 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                 {
                     // ChildNodes holds comment and text nodes as well as elements. Those reach
                     // HandleNode named "#comment" or "#text", fall to its default case and are
-                    // dropped by the None check below. The "revision" test is case-sensitive,
-                    // unlike the lowercased matching in HandleNode. A "Revision" element therefore
-                    // goes to HandleNode, matches nothing and is discarded rather than recorded as
-                    // history.
-                    if (root.ChildNodes[i].Name != "revision")
+                    // dropped by the None check below. The "revision" test is lowercased, like
+                    // the matching in HandleNode, so a "Revision" element is recorded as history.
+                    if (root.ChildNodes[i].Name.ToLower() != "revision")
                     {
                         mValue HandledObject = HandleNode(root.ChildNodes[i]);
                         // HandleNode never returns null. Unrecognised nodes come back as a bare
@@ -137,7 +134,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                         // of all descendants, so markup inside a description is flattened into one
                         // string.
                         rev.Author = root.ChildNodes[i].Attributes["author"].Value;
-                        rev.Version = float.Parse(root.ChildNodes[i].Attributes["version"].Value);
+                        rev.Version = float.Parse(root.ChildNodes[i].Attributes["version"].Value, System.Globalization.CultureInfo.InvariantCulture);
                         rev.Description = root.ChildNodes[i].InnerText;
                         Revisions.Add(rev);
                     }
