@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.IO;
 
 namespace Eclipse_Developer.Map.Raw.Bitmaps
@@ -155,30 +154,29 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
             /// </summary>
             public System.Drawing.Bitmap FindBitmap(int chunkNumber, int lodnumber, HaloMap.IndexItem meta)
             {
-                for (int I = 0; I < meta.Raw_Container.Chunks.Count; I++)
+                for (int i = 0; i < meta.Raw_Container.Chunks.Count; i++)
                 {
-                    BitmapRawChunk _chunk = (BitmapRawChunk)meta.Raw_Container.Chunks[I];
-                    if (_chunk.Chunk_Number == chunkNumber && _chunk.LOD_Number == lodnumber)
+                    BitmapRawChunk chunk = (BitmapRawChunk)meta.Raw_Container.Chunks[i];
+                    if (chunk.Chunk_Number == chunkNumber && chunk.LOD_Number == lodnumber)
                     {
                         // Each level of detail is half the size of the one before it, at least 1.
-                        int _height = Math.Max(1, this.Height >> lodnumber);
-                        int _width = Math.Max(1, this.Width >> lodnumber);
+                        int height = Math.Max(1, this.Height >> lodnumber);
+                        int width = Math.Max(1, this.Width >> lodnumber);
 
-                        byte[] rawData = _chunk.ReadRawData();
+                        byte[] rawData = chunk.ReadRawData();
                         // The chunk's recorded size must fit inside the bytes actually read.
                         // Otherwise the copy below would run past the end of the raw data.
-                        if (rawData == null || _chunk.Size < 0 || _chunk.Size > rawData.Length)
+                        if (rawData == null || chunk.Size < 0 || chunk.Size > rawData.Length)
                         {
                             throw new InvalidDataException("Bitmap raw chunk size does not match its raw data.");
                         }
 
                         // Only the first Size bytes are passed to the decoder, so any trailing
                         // bytes in the raw read are dropped.
-                        byte[] chunkBytes = new byte[_chunk.Size];
-                        Array.Copy(rawData, 0, chunkBytes, 0, _chunk.Size);
+                        byte[] chunkBytes = new byte[chunk.Size];
+                        Array.Copy(rawData, 0, chunkBytes, 0, chunk.Size);
 
-                        System.Drawing.Bitmap _retn = Decode(chunkBytes, _height, _width, this.Depth, this.Pixel_Offset, this.Format_Name, this.Swizzle);
-                        return _retn;
+                        return Decode(chunkBytes, height, width, this.Depth, this.Pixel_Offset, this.Format_Name, this.Swizzle);
                     }
                 }
                 return null;
@@ -192,9 +190,6 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
             get { return _properties; }
             set { _properties = value; }
         }
-
-        [System.Runtime.InteropServices.DllImport("kernel32.dll")]
-        private static extern void RtlMoveMemory(IntPtr src, byte[] temp, Int32 cb);
 
         public H2Bitmap(HaloMap.IndexItem meta)
         {
@@ -217,7 +212,7 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
             // The long arithmetic means a large element count cannot overflow int before the
             // end-of-file check. With propertiesOffset 1000 and size 3, the last record ends at
             // 1000 + 348 = 1348 bytes, and that must not be past the stream length.
-            if (size < 0 || propertiesOffset < 0 || (long)propertiesOffset + 116L * size > streamLength)
+            if (size < 0 || propertiesOffset < 0 || propertiesOffset + 116L * size > streamLength)
             {
                 // The map IO is closed before throwing so a rejected map does not leave the stream
                 // open.
@@ -225,9 +220,9 @@ namespace Eclipse_Developer.Map.Raw.Bitmaps
                 throw new InvalidDataException("Bitmap properties block lies outside the map file.");
             }
             Properties = new BitmapProperties[size];
-            for (int I = 0; I < size; I++)
+            for (int i = 0; i < size; i++)
             {
-                Properties[I] = new BitmapProperties((propertiesOffset + 116 * I), meta.Map);
+                Properties[i] = new BitmapProperties(propertiesOffset + 116 * i, meta.Map);
 
                 // Keeps the Windows Forms UI responsive while many records are read on the UI
                 // thread.
