@@ -20,7 +20,7 @@ namespace Eclipse_Developer.Map
                 for (int i = 0; i < folders.Length - 1; i++)
                 {
                     TreeNode folder = null;
-                    foreach (TreeNode node in parent == null ? (IEnumerable<TreeNode>)this : parent.Nodes.Cast<TreeNode>())
+                    foreach (TreeNode node in parent == null ? this : parent.Nodes.Cast<TreeNode>())
                         if (node.Tag == null && node.Text == folders[i])
                             folder = node;
                     if (folder == null)

@@ -103,7 +103,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
             // The public overload is used only for the header level; it hands each chunk to the
             // private overload, which in turn calls back here, so names get a " [i]" suffix only
             // at alternating depths.
-            LoadAttributeStructure(Meta.Map, Plugin_Parser.ValueList, (MetaContainer)Meta_Header, true);
+            LoadAttributeStructure(Meta.Map, Plugin_Parser.ValueList, Meta_Header, true);
             // Flattening runs after the whole tree is built, because it walks Chunks that the
             // loader fills in.
             RecursivelyAddMetaAttributesToList(Meta_Header.Meta_Attributes);
@@ -301,7 +301,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
                         if(Meta.Class != "sbsp")
                             Meta_Reflexive.Memory_Pointer = (uint)map.IO.In.ReadInt32();
                         else
-                            Meta_Reflexive.Memory_Pointer = (uint)map.IO.In.ReadUInt32();
+                            Meta_Reflexive.Memory_Pointer = map.IO.In.ReadUInt32();
 
                         Meta_Reflexive.Pointer = (int)Meta_Reflexive.Memory_Pointer - Meta.Magic;
 
@@ -844,7 +844,7 @@ namespace Eclipse_Developer.Map.Meta.Parser
                             // A string id is written as a 16-bit index, then a zero byte, then the
                             // name's length as a byte, which is 4 bytes in all.
                             Writer.Out.Write(Sid.String_Index);
-                            ((System.IO.BinaryWriter)Writer.Out).Write((byte)0);
+                            Writer.Out.Write((byte)0);
                             Writer.Out.Write((byte)Sid.String_Name.Length);
                             break;
                     }
