@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Xml;
 using static Eclipse_Developer.Map.Meta.Editors.Plugins.BrokenPluginFixer;
@@ -341,55 +340,55 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
 
                 case "int8":
                 case "byte":
-                    mByte Byte = new mByte();
-                    Byte.Name = xmlNode.Attributes["name"].Value;
-                    Byte.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Byte.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Byte;
+                    mByte mbyte = new mByte();
+                    mbyte.Name = xmlNode.Attributes["name"].Value;
+                    mbyte.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    mbyte.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return mbyte;
 
                 case "int16":
                 case "short":
-                    mInt16 Int16 = new mInt16();
-                    Int16.Name = xmlNode.Attributes["name"].Value;
-                    Int16.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Int16.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Int16;
+                    mInt16 mint16 = new mInt16();
+                    mint16.Name = xmlNode.Attributes["name"].Value;
+                    mint16.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    mint16.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return mint16;
 
                 case "uint16":
                 case "ushort":
-                    mUInt16 UInt16 = new mUInt16();
-                    UInt16.Name = xmlNode.Attributes["name"].Value;
-                    UInt16.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    UInt16.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return UInt16;
+                    mUInt16 muint16 = new mUInt16();
+                    muint16.Name = xmlNode.Attributes["name"].Value;
+                    muint16.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    muint16.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return muint16;
 
                 case "int32":
                 // "long" and "ulong" are aliases for the 32-bit types in this format, not for
                 // 64-bit ones.
                 case "long":
                 case "int":
-                    mInt32 Int = new mInt32();
-                    Int.Name = xmlNode.Attributes["name"].Value;
-                    Int.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Int.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Int;
+                    mInt32 mint32 = new mInt32();
+                    mint32.Name = xmlNode.Attributes["name"].Value;
+                    mint32.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    mint32.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return mint32;
 
                 case "uint32":
                 case "ulong":
                 case "uint":
-                    mUInt32 UInt = new mUInt32();
-                    UInt.Name = xmlNode.Attributes["name"].Value;
-                    UInt.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    UInt.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return UInt;
+                    mUInt32 muint32 = new mUInt32();
+                    muint32.Name = xmlNode.Attributes["name"].Value;
+                    muint32.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    muint32.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return muint32;
 
                 case "single":
                 case "float":
-                    mFloat Float = new mFloat();
-                    Float.Name = xmlNode.Attributes["name"].Value;
-                    Float.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Float.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Float;
+                    mFloat mfloat = new mFloat();
+                    mfloat.Name = xmlNode.Attributes["name"].Value;
+                    mfloat.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    mfloat.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return mfloat;
 
                 case "string32":
                 case "32string":
@@ -411,38 +410,38 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
                 case "unicode64":
                 case "64unic":
                 case "64unicode":
-                    mUnicode64 Unicode64 = new mUnicode64();
-                    Unicode64.Name = xmlNode.Attributes["name"].Value;
-                    Unicode64.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Unicode64.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Unicode64;
+                    mUnicode64 municode64 = new mUnicode64();
+                    municode64.Name = xmlNode.Attributes["name"].Value;
+                    municode64.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    municode64.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return municode64;
 
                 case "unic256":
                 case "unicode256":
                 case "256unic":
                 case "256unicode":
-                    mUnicode256 Unicode256 = new mUnicode256();
-                    Unicode256.Name = xmlNode.Attributes["name"].Value;
-                    Unicode256.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Unicode256.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Unicode256;
+                    mUnicode256 municode256 = new mUnicode256();
+                    municode256.Name = xmlNode.Attributes["name"].Value;
+                    municode256.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    municode256.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return municode256;
 
                 case "undefined":
                 case "unknown":
-                    mUndefined Undefined = new mUndefined();
-                    Undefined.Name = xmlNode.Attributes["name"].Value;
-                    Undefined.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Undefined.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
-                    return Undefined;
+                    mUndefined mundefined = new mUndefined();
+                    mundefined.Name = xmlNode.Attributes["name"].Value;
+                    mundefined.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    mundefined.Visible = bool.Parse(xmlNode.Attributes["visible"].Value);
+                    return mundefined;
 
                 case "unused":
                 case "blank":
                     // Padding has no name or visible attribute; only offset and size are read, and
                     // both must be present.
-                    mUnused Unused = new mUnused();
-                    Unused.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
-                    Unused.Size = int.Parse(xmlNode.Attributes["size"].Value);
-                    return Unused;
+                    mUnused munused = new mUnused();
+                    munused.Offset = int.Parse(xmlNode.Attributes["offset"].Value);
+                    munused.Size = int.Parse(xmlNode.Attributes["size"].Value);
+                    return munused;
 
                 default:
                     // This sentinel stands for any node this parser does not know. Callers must
