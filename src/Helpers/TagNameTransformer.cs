@@ -1,6 +1,4 @@
-using System;
 using static Eclipse_Developer.Map.HaloMap;
-using Eclipse_Developer.Map.Meta.Editors.Plugins;
 
 namespace Eclipse_Developer.Helpers
 {
@@ -13,7 +11,7 @@ namespace Eclipse_Developer.Helpers
         /// <returns>
         /// Returns a string that represents the name of the index item transformed.
         /// </returns>
-        public static string ObtainShortName(Eclipse_Developer.Map.HaloMap.IndexItem Meta)
+        public static string ObtainShortName(IndexItem Meta)
         {
             // Keeps only the text after the last backslash; a name with no backslash is returned
             // whole, and a trailing backslash gives an empty string.
@@ -28,7 +26,7 @@ namespace Eclipse_Developer.Helpers
         /// <returns>
         /// Returns a string that represents the name with the class of the index item transformed.
         /// </returns>
-        public static string ObtainShortNameAndClass(Eclipse_Developer.Map.HaloMap.IndexItem Meta)
+        public static string ObtainShortNameAndClass(IndexItem Meta)
         {
             // Joins the short name and the class with a dot, so a name ending in "warthog" with
             // class "vehi" gives "warthog.vehi".

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Eclipse_Developer.IO;
 using Eclipse_Developer.Helpers;
 using Eclipse_Developer.Map.Raw;
@@ -302,7 +301,7 @@ namespace Eclipse_Developer.Map
             //Variables
             private int _decompiledsize;
             private int _indexoffset;
-            private int _metastart;
+            private int _indexheadersize;
             private int _metasize;
             private int _combinedsize;
             private string _builddate;
@@ -336,8 +335,8 @@ namespace Eclipse_Developer.Map
             }
             public int Index_Header_Size
             {
-                get { return _metastart; }
-                set { _metastart = value; }
+                get { return _indexheadersize; }
+                set { _indexheadersize = value; }
             }
             public int Meta_Size
             {
@@ -1154,14 +1153,14 @@ namespace Eclipse_Developer.Map
                 //Processes the offsets of the strings
                 for (int i = 0; i < map.Map_Header.String_Items_Count; i++)
                 {
-                    StringEntry file = new StringEntry();
-                    file.String_Index_Offset = (int)map.IO.In.BaseStream.Position;
-                    file.Offset = map.Map_Header.String_Table_Offset + map.IO.In.ReadInt32();
+                    StringEntry entry = new StringEntry();
+                    entry.String_Index_Offset = (int)map.IO.In.BaseStream.Position;
+                    entry.Offset = map.Map_Header.String_Table_Offset + map.IO.In.ReadInt32();
                     if (i != 0)
-                        this[i - 1].Length = file.Offset - this[i - 1].Offset;
+                        this[i - 1].Length = entry.Offset - this[i - 1].Offset;
                     if (i == map.Map_Header.String_Items_Count - 1)
-                        file.Length = (map.Map_Header.String_Table_Offset + map.Map_Header.String_Table_Size) - file.Offset;
-                    Add(file);
+                        entry.Length = (map.Map_Header.String_Table_Offset + map.Map_Header.String_Table_Size) - entry.Offset;
+                    Add(entry);
                 }
                 //Gets the strings from the offsets
                 for (int i = 0; i < map.Map_Header.String_Items_Count; i++)

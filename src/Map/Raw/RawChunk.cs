@@ -1,6 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using System.Runtime.InteropServices;
 
 namespace Eclipse_Developer.Map.Raw
 {
@@ -144,13 +142,13 @@ namespace Eclipse_Developer.Map.Raw
 
             // open io
             Raw_Container.Map.OpenIO(Raw_Location);
-            byte[] olddata;
+            byte[] data;
             try
             {
                 // seek to offset
                 Raw_Container.Map.IO.In.BaseStream.Position = Offset;
                 // read data
-                olddata = Raw_Container.Map.IO.In.ReadBytes(Size);
+                data = Raw_Container.Map.IO.In.ReadBytes(Size);
             }
             finally
             {
@@ -158,7 +156,7 @@ namespace Eclipse_Developer.Map.Raw
                 Raw_Container.Map.CloseIO();
             }
             // return data
-            return olddata;
+            return data;
         }
     }
 }
