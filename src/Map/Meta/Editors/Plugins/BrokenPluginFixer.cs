@@ -441,7 +441,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
             /// With no '&lt;' the result is "", and callers then skip the line on the length check.
             /// Example: "\t\t&lt;int name=\"a\"/&gt;" becomes "&lt;int name=\"a\"/&gt;".
             /// </summary>
-            public string FixString(string str) { string s = ""; for (int i = 0; i < str.Length - 1; i++) { if (str.Substring(i, 1) == "<") { s = str.Substring(i, str.Length - i); return s; } } return s; }
+            public string FixString(string str) { for (int i = 0; i < str.Length - 1; i++) { if (str.Substring(i, 1) == "<") return str.Substring(i, str.Length - i); } return ""; }
 
             /// <summary>
             /// Runs the parse on a separate thread, and the caller waits until that thread has
@@ -1590,8 +1590,7 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
             /// </summary>
             public string GetValue(string ReadLine, string ValueName)
             {
-                string s = ReadLine;
-                string[] args = s.Split('\x0022');
+                string[] args = ReadLine.Split('"');
                 for (int i = 1; i < args.Length; i += 2)
                     if (args[i - 1].ToLower().Contains(ValueName.ToLower()))
                         return args[i];
@@ -1751,17 +1750,17 @@ namespace Eclipse_Developer.Map.Meta.Editors.Plugins
             /// </summary>
             public int GetAmountOfType(string path, string type)
             {
-                int returntype = 0;
+                int count = 0;
                 BinaryReader br = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite));
                 // The last start position is Length - type.Length, so every read gets the full
                 // type.Length bytes.
                 for (int i = 0; i < br.BaseStream.Length - (type.Length - 1); i++)
                 {
                     br.BaseStream.Position = i;
-                    if (System.Text.Encoding.ASCII.GetString(br.ReadBytes(type.Length)) == type) returntype++;
+                    if (System.Text.Encoding.ASCII.GetString(br.ReadBytes(type.Length)) == type) count++;
                 }
                 br.Close();
-                return returntype;
+                return count;
             }
 
             /// <summary>
